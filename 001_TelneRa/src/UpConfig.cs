@@ -296,6 +296,7 @@ namespace TelneRa
                 int i = (Convert.ToInt32(pToDecrypt.Substring(x * 2, 2), 16));
                 inputByteArray[x] = (byte)i;
             }
+            sKey = sKey.Substring(0, 8);
             des.Key = Encoding.ASCII.GetBytes(sKey);
             des.IV = Encoding.ASCII.GetBytes(sKey);
             MemoryStream ms = new MemoryStream();

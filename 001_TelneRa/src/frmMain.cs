@@ -92,6 +92,7 @@ namespace TelneRa
                 Environment.Exit(0);
                 return;
             }
+            UpConfig.Instance.updateItem = UpConfig.Instance.UpdateItems[UpConfig.Instance.UpdateItems.Count - 1];
             middleControl = new ucStatus();
             this.pnlBottom.Controls.Add(middleControl);
         }

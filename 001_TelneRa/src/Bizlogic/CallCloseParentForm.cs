@@ -70,7 +70,7 @@ namespace TelneRa.Bizlogic
 		public bool CloseAllRealtionExe()
 		{
 			UpConfig.Instance.MyLogger.Info("要关闭的关联程序集：" + UpConfig.Instance.AllRealtionExe);
-			foreach (string exeName in UpConfig.Instance.AllRealtionExe.Split(new char[] { ';' }))
+			foreach (string exeName in UpConfig.Instance.AllRealtionExe.Split(new char[] { ';', ',' }))
 			{
 				UpConfig.Instance.MyLogger.Info("关联程序集：" + exeName);
 				new CallCloseParentForm().KillProcess(exeName);

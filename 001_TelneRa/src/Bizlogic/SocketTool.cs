@@ -108,9 +108,8 @@ namespace TelneRa.Bizlogic
 			}
 			Socket peer = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 			peer.Connect(text2, num);
-			// content.Length counts UTF-16 characters, while the body is sent as UTF-8 bytes, so
-			// the declared length matches only for ASCII content.
-			int length = content.Length;
+			// The declared length counts the UTF-8 bytes of the body, as it is sent.
+			int length = Encoding.UTF8.GetByteCount(content);
 			string[] array = new string[]
 			{
 				qZdWvqGMnV(6356),
@@ -164,11 +163,13 @@ namespace TelneRa.Bizlogic
 			if (num >= 0)
 			{
 				// When the length is known, reads until that many bytes have arrived or the stream
-				// ends; a multi-byte character split across two reads will decode wrongly.
+				// ends; the decoder keeps a multi-byte character split across two reads.
 				Stream innerStream = new InnerStream(socketClient);
+				Decoder decoder = Encoding.UTF8.GetDecoder();
 				int num2 = 0;
 				int num3 = 0;
 				byte[] array = new byte[UpConfig.Instance.PackageSize * 1024];
+				char[] chars = new char[array.Length];
 				try
 				{
 					while (true)
@@ -178,7 +179,7 @@ namespace TelneRa.Bizlogic
 						{
 							break;
 						}
-						empty += Encoding.UTF8.GetString(array, 0, num2);
+						empty += new string(chars, 0, decoder.GetChars(array, 0, num2, chars, 0));
 						num3 += num2;
 						if (num == num3)
 						{
