@@ -1,5 +1,6 @@
 using AlvorioWinLib.Common.Security;
 using System;
+using System.IO;
 using System.Text;
 
 namespace SoftUpdateService.Properties
@@ -43,6 +44,17 @@ namespace SoftUpdateService.Properties
             get
             {
                 return Properties.Settings.Default.ServiceGuid;
+            }
+        }
+
+        /// <summary>
+        /// 读取嵌入的文本资源
+        /// </summary>
+        public static string StringValue(string name)
+        {
+            using (var reader = new StreamReader(typeof(Resources).Assembly.GetManifestResourceStream(name)))
+            {
+                return reader.ReadToEnd();
             }
         }
 
