@@ -26,8 +26,6 @@ namespace TelneRa
             {
                 new NetSpeedHelper().GetPackageList();
             }
-            Application.EnableVisualStyles();
-            Application.SetCompatibleTextRenderingDefault(false);
             Application.Run(new frmMain());
         }
     }
