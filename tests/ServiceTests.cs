@@ -3,10 +3,14 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Compression;
 using System.IO.Pipes;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using SoftUpdateService;
+using SoftUpdateService.Contracts;
 using SoftUpdateService.Extensions;
 using SoftUpdateService.Models;
 using SoftUpdateService.Properties;
@@ -92,21 +96,42 @@ public class ServiceTests : IDisposable
         return Process.Start(app, "60");
     }
 
-    [Fact]
-    public void ServiceStartsChecksItselfAndStopsUnderMonoService()
+    [Theory]
+    [InlineData("")] // the stand-in update server: no newer version
+    [InlineData("hang")] // a server that takes the request and never answers
+    [InlineData("garbage")] // a server that answers with no JSON
+    public void ServiceStartsChecksItselfAndStopsUnderMonoService(string server)
     {
         foreach (var file in Directory.GetFiles(Bin, "*.dll"))
             File.Copy(file, Path.Combine(temp, Path.GetFileName(file)));
         File.Copy(Path.Combine(Bin, "SoftUpdateService.exe"), Path.Combine(temp, "SoftUpdateService.exe"));
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        TcpClient asked = null;
+        if (server != "")
+        {
+            listener.Start();
+            File.WriteAllText(Path.Combine(temp, "SoftUpdateService.exe.config"), File.ReadAllText(Path.Combine(Bin, "SoftUpdateService.exe.config"))
+                .Replace(new UpConfig(new string[0]).UpdateService.ServiceUrl, "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port));
+            var answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 5\r\n\r\nerror");
+            Task.Run(() =>
+            {
+                asked = listener.AcceptTcpClient();
+                if (server == "garbage") asked.GetStream().Write(answer, 0, answer.Length);
+            });
+        }
         var info = new ProcessStartInfo("mono-service", "-l:service.lock -d:" + temp + " SoftUpdateService.exe") { UseShellExecute = false, WorkingDirectory = temp };
         info.EnvironmentVariables["TMPDIR"] = temp; // its pipe apart from the one these tests run
         Process.Start(info).WaitForExit();
         var log = Path.Combine(temp, "SoftUpdateService.log");
-        Assert.True(WaitFor(() => ReadAll(log).Contains("服务没有新版本")));
+        Assert.True(WaitFor(() => ReadAll(log).Contains(server == "" ? "服务没有新版本" : server == "hang" ? "当前服务版本" : "检查更新失败")));
         Assert.Contains("服务启动", ReadAll(log));
         Assert.Contains("当前服务版本：1.0.0.0", ReadAll(log));
+        Assert.True(WaitFor(() => File.Exists(Path.Combine(temp, "CoreFxPipe_AlvorioSoftUpdateName")))); // the pipe server is up
+        Thread.Sleep(1000); // mono-service then takes its signals
         Process.Start("kill", File.ReadAllText(Path.Combine(temp, "service.lock")).Trim()).WaitForExit();
-        Assert.True(WaitFor(() => ReadAll(log).Contains("服务停止")));
+        Assert.True(WaitFor(() => ReadAll(log).Contains("服务停止")), ReadAll(log));
+        listener.Stop();
+        asked?.Close();
     }
 
     [Fact]
@@ -227,6 +252,25 @@ public class ServiceTests : IDisposable
     {
         var update = SoftUpdateClass.CreateInstance(new UpConfig(new[] { "-mode:" + mode }));
         Assert.Equal(type, update?.GetType());
+    }
+
+    [Fact]
+    public void DownloadRefusesPackageUnlikeTheAnnouncedOne()
+    {
+        PublishZip("2.0");
+        Publish(Resources.ServiceGuid, "2.0.0.0", "setup.msi", path => File.WriteAllText(path, "newer"));
+        try
+        {
+            var updates = new ISoftUpdate[] { new SoftUpdate { UpConfig = new UpConfig(new[] { "-gc:" + guid }) }, new ServiceUpdate { UpConfig = new UpConfig(new string[0]) } };
+            foreach (var update in updates) Assert.True(update.NeedUpdate());
+            File.WriteAllText(Path.Combine(Root, guid, "2.0", "app.zip"), "changed");
+            File.WriteAllText(Path.Combine(Root, Resources.ServiceGuid, "2.0.0.0", "setup.msi"), "changed");
+            foreach (var update in updates) Assert.False(update.DownloadPackage());
+        }
+        finally
+        {
+            Directory.Delete(Path.Combine(Root, Resources.ServiceGuid), true);
+        }
     }
 
     [Fact]

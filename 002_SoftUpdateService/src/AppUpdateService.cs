@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.ServiceProcess;
 using System.Text;
+using System.Threading.Tasks;
 using System.Timers;
 using SoftUpdateService.Contracts;
 using SoftUpdateService.Models;
@@ -32,7 +33,8 @@ namespace SoftUpdateService
             updateCheckTimer.AutoReset = true;
             updateCheckTimer.Enabled = true;
             updateCheckTimer.Start();
-            OnUpdateCheck(this, null);
+            // 检查在后台进行，不耽误服务启动和管道服务
+            Task.Run(() => OnUpdateCheck(this, null));
 
             _pipeServerService = new PipeServerService();
             await _pipeServerService.StartServerAsync();
@@ -47,7 +49,14 @@ namespace SoftUpdateService
 
         private void OnUpdateCheck(object sender, ElapsedEventArgs e)
         {
-            CheckForUpdates();
+            try
+            {
+                CheckForUpdates();
+            }
+            catch (Exception ex)
+            {
+                Logger.Log.Error("检查更新失败", ex);
+            }
         }
 
         private void CheckForUpdates()

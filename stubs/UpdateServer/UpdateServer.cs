@@ -1,5 +1,5 @@
 // Stand-in for the update server that SoftUpdateService asks, listening on 127.0.0.1 only.
-// It answers the signed form POST with {receiveType, senderMsg, ver: {version, downloadurl}} from
+// It answers the signed form POST with {receiveType, senderMsg, ver: {version, downloadurl, sha256}} from
 // the folder it is given: ROOT/<guid>/<version>/ holding a zip (an application) or setup.msi (the
 // service); the newest version folder wins. A guid with nothing answers "Info". GET /files/...
 // serves the files under ROOT. Start: UpdateServer.exe ROOT (Port and AppSecret in its config).
@@ -120,7 +120,12 @@ namespace UpdateServer
                 return new { receiveType = "Info", senderMsg = "没有可用的更新：" + guid };
             }
             var url = prefix + "files/" + guid + "/" + newest + "/" + Uri.EscapeDataString(Path.GetFileName(file));
-            return new { receiveType = "Update", senderMsg = "", ver = new { version = newest, downloadurl = url } };
+            using (var sha = SHA256.Create())
+            using (var stream = File.OpenRead(file))
+            {
+                var sha256 = BitConverter.ToString(sha.ComputeHash(stream)).Replace("-", "");
+                return new { receiveType = "Update", senderMsg = "", ver = new { version = newest, downloadurl = url, sha256 } };
+            }
         }
     }
 }

@@ -69,5 +69,20 @@ namespace SoftUpdateService.Helpers
                 return false;
             }
         }
+
+        /// <summary>
+        /// 校验文件的SHA256（十六进制），与服务返回的一致才可安装
+        /// </summary>
+        public static bool CheckFileHash(string file, string sha256)
+        {
+            using (var sha = SHA256.Create())
+            using (var stream = File.OpenRead(file))
+            {
+                if (string.Equals(BitConverter.ToString(sha.ComputeHash(stream)).Replace("-", ""), sha256, StringComparison.OrdinalIgnoreCase))
+                    return true;
+            }
+            Logger.Log.Error("文件校验失败：" + file);
+            return false;
+        }
     }
 }

@@ -82,6 +82,7 @@ namespace SoftUpdateService.Models
     {
         public string version { get; set; }
         public string downloadurl { get; set; }
+        public string sha256 { get; set; }
     }
 
     /// <summary>
@@ -91,5 +92,6 @@ namespace SoftUpdateService.Models
     {
         public string version { get; set; }
         public string downloadurl { get; set; }
+        public string sha256 { get; set; }
     }
 }

@@ -67,7 +67,8 @@ namespace SoftUpdateService.Services
 
             var fileName = Path.Combine(tempDir, "setup.msi");
             Logger.Log.Info("下载文件：" + fileName);
-            return NetHelper.DownloadFileAsync(UpConfig.ServicePackageInfo.downloadurl, fileName).Result;
+            return NetHelper.DownloadFileAsync(UpConfig.ServicePackageInfo.downloadurl, fileName).Result
+                && NetHelper.CheckFileHash(fileName, UpConfig.ServicePackageInfo.sha256);
         }
 
         public bool InstallUpdate()
@@ -94,8 +95,10 @@ namespace SoftUpdateService.Services
                 RedirectStandardOutput = true,
                 RedirectStandardError = true,
             };
-            var process = new Process { StartInfo = startInfo };
-            process.Start();
+            using (var process = new Process { StartInfo = startInfo })
+            {
+                process.Start();
+            }
         }
 
         public void CloseApp()

@@ -65,7 +65,8 @@ namespace SoftUpdateService.Services
 
             var fileName = Path.Combine(tempDir, UpConfig.PackageInfo.version + ".zip");
             Logger.Log.Info("下载文件：" + fileName);
-            return NetHelper.DownloadFileAsync(UpConfig.PackageInfo.downloadurl, fileName).Result;
+            return NetHelper.DownloadFileAsync(UpConfig.PackageInfo.downloadurl, fileName).Result
+                && NetHelper.CheckFileHash(fileName, UpConfig.PackageInfo.sha256);
         }
 
         public virtual bool InstallUpdate()
