@@ -165,7 +165,7 @@ public class TelneRaTests : IDisposable
     [Fact]
     public void SilentUpdateTakesPackageAlreadyThereAndStartsItQuietly()
     {
-        var package = Path.Combine(Bin, "down", "TelneRa2.0.zip");
+        var package = Path.Combine(Bin, "down", "TelneRa2.0.exe");
         Directory.CreateDirectory(Path.GetDirectoryName(package));
         File.WriteAllText(package, "#!/bin/sh\necho package \"$@\" >> \"$STUB_LOG\"\n");
         Process.Start("chmod", "+x \"" + package + "\"").WaitForExit();

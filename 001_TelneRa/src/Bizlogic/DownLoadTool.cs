@@ -67,6 +67,7 @@ namespace TelneRa.Bizlogic
 				Socket s = SocketTool.CreateSocket(url, out ip, out head, Convert.ToInt32(startPos));
 				if (!(head.Contains("HTTP/1.1 206 Partial Content")) && !(head.Contains("HTTP/1.0 206 Partial Content")))
 				{
+					s.Close();
 					throw new Exception("响应头部错误:" + head);
 				}
 				Int64 total_bytes = SocketTool.getBodyLenFromHead(head);

@@ -59,33 +59,42 @@ namespace TelneRa.Bizlogic
 				})[0];
 			}
 			Socket peer = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-			peer.Connect(text2, num);
-			string text4 = qZdWvqGMnV(5732) + text3 + qZdWvqGMnV(5744);
-			// A range value of zero or less adds no range header, so the request starts from byte
-			// zero.
-			if (range > 0)
+			try
 			{
-				string text5 = text4;
-				text4 = text5 + qZdWvqGMnV(5886) + range.ToString() + qZdWvqGMnV(5916);
-			}
-			string str = text4;
-			text4 = str + qZdWvqGMnV(5926) + text2 + qZdWvqGMnV(576) + num.ToString() + qZdWvqGMnV(6272);
-			byte[] bytes = Encoding.UTF8.GetBytes(text4);
-			peer.Send(bytes);
-			headerString = "";
-			// Reads one byte at a time so that nothing past the header terminator is consumed and
-			// the body stays on the socket.
-			do
-			{
-				byte[] array = new byte[1];
-				if (peer.Receive(array, 0, 1, SocketFlags.None) == 0)
+				peer.Connect(text2, num);
+				string text4 = qZdWvqGMnV(5732) + text3 + qZdWvqGMnV(5744);
+				// A range value of zero or less adds no range header, so the request starts from byte
+				// zero.
+				if (range > 0)
 				{
-					break;
+					string text5 = text4;
+					text4 = text5 + qZdWvqGMnV(5886) + range.ToString() + qZdWvqGMnV(5916);
 				}
-				headerString += Encoding.ASCII.GetString(array);
+				string str = text4;
+				text4 = str + qZdWvqGMnV(5926) + text2 + qZdWvqGMnV(576) + num.ToString() + qZdWvqGMnV(6272);
+				byte[] bytes = Encoding.UTF8.GetBytes(text4);
+				peer.Send(bytes);
+				headerString = "";
+				// Reads one byte at a time so that nothing past the header terminator is consumed and
+				// the body stays on the socket.
+				do
+				{
+					byte[] array = new byte[1];
+					if (peer.Receive(array, 0, 1, SocketFlags.None) == 0)
+					{
+						break;
+					}
+					headerString += Encoding.ASCII.GetString(array);
+				}
+				while (!headerString.Contains(qZdWvqGMnV(4248)));
+				return peer;
 			}
-			while (!headerString.Contains(qZdWvqGMnV(4248)));
-			return peer;
+			catch
+			{
+				// The socket is closed before the error goes on to the caller.
+				peer.Close();
+				throw;
+			}
 		}
 
 		public static Socket CreateSocketPost(string url, out string Exception, out string headerString, string SOAPAction, string content)
@@ -107,53 +116,62 @@ namespace TelneRa.Bizlogic
 				})[0];
 			}
 			Socket peer = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-			peer.Connect(text2, num);
-			// The declared length counts the UTF-8 bytes of the body, as it is sent.
-			int length = Encoding.UTF8.GetByteCount(content);
-			string[] array = new string[]
+			try
 			{
-				qZdWvqGMnV(6356),
-				text3,
-				qZdWvqGMnV(6370),
-				SOAPAction,
-				qZdWvqGMnV(6906),
-				text2,
-				qZdWvqGMnV(576),
-				num.ToString(),
-				qZdWvqGMnV(6928),
-				length.ToString(),
-				qZdWvqGMnV(6968)
-			};
-			string str3 = string.Concat(array);
-			byte[] bytes = Encoding.UTF8.GetBytes(str3);
-			peer.Send(bytes);
-			headerString = "";
-			// Waits for the server's interim header before the body is sent, then reads the final
-			// header into headerString.
-			do
-			{
-				byte[] array2 = new byte[1];
-				if (peer.Receive(array2, 0, 1, SocketFlags.None) == 0)
+				peer.Connect(text2, num);
+				// The declared length counts the UTF-8 bytes of the body, as it is sent.
+				int length = Encoding.UTF8.GetByteCount(content);
+				string[] array = new string[]
 				{
-					break;
-				}
-				headerString += Encoding.ASCII.GetString(array2);
-			}
-			while (!headerString.Contains(qZdWvqGMnV(4248)));
-			bytes = Encoding.UTF8.GetBytes(content);
-			peer.Send(bytes);
-			headerString = "";
-			do
-			{
-				byte[] array3 = new byte[1];
-				if (peer.Receive(array3, 0, 1, SocketFlags.None) == 0)
+					qZdWvqGMnV(6356),
+					text3,
+					qZdWvqGMnV(6370),
+					SOAPAction,
+					qZdWvqGMnV(6906),
+					text2,
+					qZdWvqGMnV(576),
+					num.ToString(),
+					qZdWvqGMnV(6928),
+					length.ToString(),
+					qZdWvqGMnV(6968)
+				};
+				string str3 = string.Concat(array);
+				byte[] bytes = Encoding.UTF8.GetBytes(str3);
+				peer.Send(bytes);
+				headerString = "";
+				// Waits for the server's interim header before the body is sent, then reads the final
+				// header into headerString.
+				do
 				{
-					break;
+					byte[] array2 = new byte[1];
+					if (peer.Receive(array2, 0, 1, SocketFlags.None) == 0)
+					{
+						break;
+					}
+					headerString += Encoding.ASCII.GetString(array2);
 				}
-				headerString += Encoding.ASCII.GetString(array3);
+				while (!headerString.Contains(qZdWvqGMnV(4248)));
+				bytes = Encoding.UTF8.GetBytes(content);
+				peer.Send(bytes);
+				headerString = "";
+				do
+				{
+					byte[] array3 = new byte[1];
+					if (peer.Receive(array3, 0, 1, SocketFlags.None) == 0)
+					{
+						break;
+					}
+					headerString += Encoding.ASCII.GetString(array3);
+				}
+				while (!headerString.Contains(qZdWvqGMnV(4248)));
+				return peer;
 			}
-			while (!headerString.Contains(qZdWvqGMnV(4248)));
-			return peer;
+			catch
+			{
+				// The socket is closed before the error goes on to the caller.
+				peer.Close();
+				throw;
+			}
 		}
 
 		public static string getBody(string headerString, Socket socketClient)

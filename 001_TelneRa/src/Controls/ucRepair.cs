@@ -52,7 +52,8 @@ namespace TelneRa.Controls
             //验证
             Dictionary<string, string> rtn = TelneRa.Bizlogic.RepairFile.Verify();
             // Each entry maps a relative local path to the value the download is checked against.
-            // An empty result skips the loop and goes straight to the move and the second check.
+            // An empty result skips the loop; with no version folder the move is skipped too and the
+            // second check decides.
             UpConfig.Instance.MyLogger.Info("文件验证结果，需要下载:" + rtn.Count.ToString());
 
             //另起线程，下载所有文件，文件完整后退出本应用
@@ -114,7 +115,7 @@ namespace TelneRa.Controls
                     {
                         // CopyDir moves files rather than copying them. If it fails partway, the
                         // retry only handles what is still left in savePath.
-                        this.CopyDir(savePath, Path.GetDirectoryName(UpConfig.Instance.CheckXmlConfigName));
+                        if (Directory.Exists(savePath)) this.CopyDir(savePath, Path.GetDirectoryName(UpConfig.Instance.CheckXmlConfigName));
                     }
                     catch
                     {

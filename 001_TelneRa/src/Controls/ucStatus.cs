@@ -53,7 +53,7 @@ namespace TelneRa.Controls
 		{
 			this.progressBar.Maximum = CHECK_PERCENT + DOWNLOAD_PERCENT + COPY_PERCENT;
 			this.UpdateProcessInfo("正在校验更新包，请耐心等待升级完成。",0);
-			this.packageName = System.Windows.Forms.Application.StartupPath + @"\down\" + UpConfig.Instance.AppName + UpConfig.Instance.updateItem.version + ".zip";
+			this.packageName = System.Windows.Forms.Application.StartupPath + @"\down\" + UpConfig.Instance.AppName + UpConfig.Instance.updateItem.version + ".exe";
 			this.strUrl_Pref = string.Format("{0}{1}/{2}/{3}.zip", UpConfig.Instance.MainUrl, UpConfig.Instance.XiaQu, UpConfig.Instance.Type.ToUpper(), UpConfig.Instance.updateItem.rowguid);
 			Thread threadSend = new Thread(this.mainThread)
 			{
@@ -88,8 +88,6 @@ namespace TelneRa.Controls
 						return;
 					}
 				}				
-				ReportBuilder.CommitReport("SetupSuccess", "SetupSuccess", UpConfig.Instance.updateItem.version);
-
 				this.UpdateProcessInfo("安装更新包，请稍后重试...", this.progressBar.Maximum);
 				Thread.Sleep(1000);
 
@@ -119,6 +117,7 @@ namespace TelneRa.Controls
 					}
 					this.UpdateProcessInfo("恭喜您！更新安装完成", this.progressBar.Maximum);
 				}
+				ReportBuilder.CommitReport("SetupSuccess", "SetupSuccess", UpConfig.Instance.updateItem.version);
 
 				Thread.Sleep(1000);
 				this.LaunchTBTool();
