@@ -253,7 +253,7 @@ namespace TelneRa
 
         private string _StartUpExe;
         /// <summary>
-        /// 升级完毕之后应该启动的主程序 没有填写为EpointFrameworkClientHost
+        /// 升级完毕之后应该启动的主程序 没有填写为AlvorioFrameworkClientHost
         /// </summary>
         public string StartUpExe
         {

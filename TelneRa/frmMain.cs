@@ -15,7 +15,7 @@ namespace TelneRa
         public string WorkingStatus = "";
         private DSkin.Controls.DSkinUserControl middleControl;
 
-        private int i = 5;
+        private int countDown = 5;
 
         public frmMain()
         {
@@ -101,11 +101,11 @@ namespace TelneRa
         {
             this.Invoke(new EventHandler(delegate
            {
-               this.btnUpdate.Text = "确定(" + i.ToString() + ")";
+               this.btnUpdate.Text = "确定(" + countDown.ToString() + ")";
            }));
-            i--;
+            countDown--;
 
-            if (i == -1)
+            if (countDown == -1)
             {
                 btnUpdate_Click(null, null);
             }

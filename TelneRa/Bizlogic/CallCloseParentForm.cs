@@ -36,9 +36,9 @@ namespace TelneRa.Bizlogic
 			Int32.TryParse(MainHandle, out Handle);
 			if (Handle != 0)
 			{
-				IntPtr intptr2 = new IntPtr(Handle);
-				SetForegroundWindow(intptr2);
-				SendMessage(intptr2, WM_CLOSE, System.IntPtr.Zero, ZTBAppCode);
+				IntPtr hWnd = new IntPtr(Handle);
+				SetForegroundWindow(hWnd);
+				SendMessage(hWnd, WM_CLOSE, System.IntPtr.Zero, ZTBAppCode);
 			}
 		}
 

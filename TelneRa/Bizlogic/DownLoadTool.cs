@@ -62,9 +62,9 @@ namespace TelneRa.Bizlogic
 					startPos = new System.IO.FileInfo(destpath).Length;//断续下载的关键参数
 				}
 				string head = "";
-				string ip = "";
+				string error = "";
 				int bufferSize = UpConfig.Instance.PackageSize * 1024;
-				Socket s = SocketTool.CreateSocket(url, out ip, out head, Convert.ToInt32(startPos));
+				Socket s = SocketTool.CreateSocket(url, out error, out head, Convert.ToInt32(startPos));
 				if (!(head.Contains("HTTP/1.1 206 Partial Content")) && !(head.Contains("HTTP/1.0 206 Partial Content")))
 				{
 					s.Close();
@@ -157,9 +157,9 @@ namespace TelneRa.Bizlogic
 			try
 			{
 				string head = "";
-				string ip = "";
+				string error = "";
 				int bufferSize = UpConfig.Instance.PackageSize * 1024;
-				s = SocketTool.CreateSocket(url, out ip, out head, 0);
+				s = SocketTool.CreateSocket(url, out error, out head, 0);
 				if (!(head.Contains("HTTP/1.1 206 Partial Content")) && !(head.Contains("HTTP/1.0 206 Partial Content")))
 				{
 					throw new Exception("响应头部错误:" + head);

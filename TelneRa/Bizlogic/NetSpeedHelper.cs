@@ -21,37 +21,33 @@ namespace TelneRa.Bizlogic
 		{
 			// The segments come from calls to qZdWvqGMnV, so only the three config values are
 			// visible here; Type is upper-cased before it is inserted.
-			string str = $"{UpConfig.Instance.MainUrl}{qZdWvqGMnV(4758)}{UpConfig.Instance.XiaQu}{qZdWvqGMnV(4782)}{UpConfig.Instance.Type.ToUpper()}{qZdWvqGMnV(5520)}";
-			string text = "";
+			string url = $"{UpConfig.Instance.MainUrl}{qZdWvqGMnV(4758)}{UpConfig.Instance.XiaQu}{qZdWvqGMnV(4782)}{UpConfig.Instance.Type.ToUpper()}{qZdWvqGMnV(5520)}";
+			string json = "";
 			try
 			{
-				text = DownLoadTool.DownLoadInfoStr(str);
+				json = DownLoadTool.DownLoadInfoStr(url);
 			}
 			catch (Exception)
 			{
 				return false;
 			}
-			string text2 = text;
-			if (text2 == null)
+			if (json == null)
 			{
 				// A null response is treated as success with nothing queued, unlike an exception,
 				// which returns false.
 				return true;
 			}
-			if (text2 != "")
+			if (json != "")
 			{
 				// The response is written to VersionTxtPath and read back as UTF-8, so the parsed
 				// JSON is the copy on disk.
-				File.WriteAllText(UpConfig.Instance.VersionTxtPath, text);
-				text = File.ReadAllText(UpConfig.Instance.VersionTxtPath, Encoding.UTF8);
-				List<UpdateItem> list = JsonConvert.DeserializeObject<List<UpdateItem>>(text);
-				int num = list.Count - 1;
-				int num2 = 0;
-				int i = num;
+				File.WriteAllText(UpConfig.Instance.VersionTxtPath, json);
+				json = File.ReadAllText(UpConfig.Instance.VersionTxtPath, Encoding.UTF8);
+				List<UpdateItem> list = JsonConvert.DeserializeObject<List<UpdateItem>>(json);
 				// Walks from the end of the list, queuing each package whose version is above
 				// CurrentVersion and stopping at the first one whose ismust matches; that order
 				// assumes the list is sorted oldest first.
-				while (i >= num2)
+				for (int i = list.Count - 1; i >= 0; i--)
 				{
 					UpdateItem updateItem = list[i];
 					if (new Version(updateItem.version).CompareTo(new Version(UpConfig.Instance.CurrentVersion)) > 0)
@@ -62,22 +58,17 @@ namespace TelneRa.Bizlogic
 							break;
 						}
 					}
-					i += -1;
 				}
-				int num3 = UpConfig.Instance.UpdateItems.Count - 1;
-				int num4 = 0;
-				int j = num3;
 				// Trims from the end of the queue back to the last package whose ismust or
 				// GlobalType matches; if none matches, the queue ends up empty.
-				while (j >= num4)
+				for (int j = UpConfig.Instance.UpdateItems.Count - 1; j >= 0; j--)
 				{
-					UpdateItem updateItem2 = UpConfig.Instance.UpdateItems[j];
-					if (updateItem2.ismust == qZdWvqGMnV(1060) || updateItem2.GlobalType == qZdWvqGMnV(1060))
+					UpdateItem updateItem = UpConfig.Instance.UpdateItems[j];
+					if (updateItem.ismust == qZdWvqGMnV(1060) || updateItem.GlobalType == qZdWvqGMnV(1060))
 					{
 						break;
 					}
-					UpConfig.Instance.UpdateItems.Remove(updateItem2);
-					j += -1;
+					UpConfig.Instance.UpdateItems.Remove(updateItem);
 				}
 			}
 			return true;

@@ -20,39 +20,36 @@ namespace TelneRa.Bizlogic
 			XmlDocument xmlDocument = new XmlDocument();
 			// With no resolver set, the manifest cannot pull in external entities or DTDs.
 			xmlDocument.XmlResolver = null;
-			Dictionary<string, string> result;
 			try
 			{
 				xmlDocument.Load(UpConfig.Instance.CheckXmlConfigName);
 				foreach (XmlNode xmlNode in xmlDocument.SelectNodes(qZdWvqGMnV(5536)))
 				{
-					string text = xmlNode.Attributes[qZdWvqGMnV(5570)].Value.ToString();
-					string text2 = xmlNode.Attributes[qZdWvqGMnV(5590)].Value.ToString();
-					string str = $"{Path.GetDirectoryName(UpConfig.Instance.CheckXmlConfigName)}{qZdWvqGMnV(2700)}{text2}";
+					string hash = xmlNode.Attributes[qZdWvqGMnV(5570)].Value;
+					string relativePath = xmlNode.Attributes[qZdWvqGMnV(5590)].Value;
+					string filePath = $"{Path.GetDirectoryName(UpConfig.Instance.CheckXmlConfigName)}{qZdWvqGMnV(2700)}{relativePath}";
 					// A missing file and a hash mismatch are both recorded with the relative path
 					// as key and the expected hash as value.
-					if (!File.Exists(str))
+					if (!File.Exists(filePath))
 					{
-						UpConfig.Instance.MyLogger.Warn(qZdWvqGMnV(5608) + text2);
+						UpConfig.Instance.MyLogger.Warn(qZdWvqGMnV(5608) + relativePath);
 						// Dictionary.Add throws if the manifest lists the same path twice, and the
 						// catch below logs and rethrows that.
-						dictionary.Add(xmlNode.Attributes[qZdWvqGMnV(5590)].Value.ToString(), text);
+						dictionary.Add(relativePath, hash);
 					}
-					else if (!Crypt.CheckHashFile(str, text))
+					else if (!Crypt.CheckHashFile(filePath, hash))
 					{
-						UpConfig.Instance.MyLogger.Warn(qZdWvqGMnV(5622) + text2);
-						dictionary.Add(text2, text);
+						UpConfig.Instance.MyLogger.Warn(qZdWvqGMnV(5622) + relativePath);
+						dictionary.Add(relativePath, hash);
 					}
 				}
-				result = dictionary;
-				return result;
+				return dictionary;
 			}
 			catch (Exception ex)
 			{
-				Exception ex2 = ex;
-				UpConfig.Instance.MyLogger.Error(qZdWvqGMnV(5636), ex2);
-				// Rethrowing with "throw ex2" resets the stack trace to this line.
-				throw ex2;
+				UpConfig.Instance.MyLogger.Error(qZdWvqGMnV(5636), ex);
+				// Rethrowing with "throw ex" resets the stack trace to this line.
+				throw ex;
 			}
 		}
 	}

@@ -37,23 +37,23 @@ namespace TelneRa.Bizlogic
 			return result;
 		}
 
-		public static Socket CreateSocket(string url, out string Exception, out string headerString, int range = 0)
+		public static Socket CreateSocket(string url, out string error, out string headerString, int range = 0)
 		{
-			Exception = "";
+			error = "";
 			// The URL must start with a fixed prefix and contain a slash after the host; otherwise
 			// Substring or IndexOf throws.
-			string text = url.Substring(qZdWvqGMnV(5714).Length);
-			string text2 = text.Substring(0, text.IndexOf(qZdWvqGMnV(4782)));
-			string text3 = text.Substring(text.IndexOf(qZdWvqGMnV(4782)));
+			string hostAndPath = url.Substring(qZdWvqGMnV(5714).Length);
+			string host = hostAndPath.Substring(0, hostAndPath.IndexOf(qZdWvqGMnV(4782)));
+			string path = hostAndPath.Substring(hostAndPath.IndexOf(qZdWvqGMnV(4782)));
 			// Port 80 is the default unless the host part carries a colon and a port.
-			int num = 80;
-			if (text2.Contains(qZdWvqGMnV(576)))
+			int port = 80;
+			if (host.Contains(qZdWvqGMnV(576)))
 			{
-				num = int.Parse(text2.Split(new char[]
+				port = int.Parse(host.Split(new char[]
 				{
 					':'
 				})[1]);
-				text2 = text2.Split(new char[]
+				host = host.Split(new char[]
 				{
 					':'
 				})[0];
@@ -61,30 +61,28 @@ namespace TelneRa.Bizlogic
 			Socket peer = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 			try
 			{
-				peer.Connect(text2, num);
-				string text4 = qZdWvqGMnV(5732) + text3 + qZdWvqGMnV(5744);
+				peer.Connect(host, port);
+				string request = qZdWvqGMnV(5732) + path + qZdWvqGMnV(5744);
 				// A range value of zero or less adds no range header, so the request starts from byte
 				// zero.
 				if (range > 0)
 				{
-					string text5 = text4;
-					text4 = text5 + qZdWvqGMnV(5886) + range.ToString() + qZdWvqGMnV(5916);
+					request += qZdWvqGMnV(5886) + range.ToString() + qZdWvqGMnV(5916);
 				}
-				string str = text4;
-				text4 = str + qZdWvqGMnV(5926) + text2 + qZdWvqGMnV(576) + num.ToString() + qZdWvqGMnV(6272);
-				byte[] bytes = Encoding.UTF8.GetBytes(text4);
+				request += qZdWvqGMnV(5926) + host + qZdWvqGMnV(576) + port.ToString() + qZdWvqGMnV(6272);
+				byte[] bytes = Encoding.UTF8.GetBytes(request);
 				peer.Send(bytes);
 				headerString = "";
 				// Reads one byte at a time so that nothing past the header terminator is consumed and
 				// the body stays on the socket.
 				do
 				{
-					byte[] array = new byte[1];
-					if (peer.Receive(array, 0, 1, SocketFlags.None) == 0)
+					byte[] buffer = new byte[1];
+					if (peer.Receive(buffer, 0, 1, SocketFlags.None) == 0)
 					{
 						break;
 					}
-					headerString += Encoding.ASCII.GetString(array);
+					headerString += Encoding.ASCII.GetString(buffer);
 				}
 				while (!headerString.Contains(qZdWvqGMnV(4248)));
 				return peer;
@@ -97,20 +95,20 @@ namespace TelneRa.Bizlogic
 			}
 		}
 
-		public static Socket CreateSocketPost(string url, out string Exception, out string headerString, string SOAPAction, string content)
+		public static Socket CreateSocketPost(string url, out string error, out string headerString, string SOAPAction, string content)
 		{
-			Exception = "";
-			string text = url.Substring(qZdWvqGMnV(5714).Length);
-			string text2 = text.Substring(0, text.IndexOf(qZdWvqGMnV(4782)));
-			string text3 = text.Substring(text.IndexOf(qZdWvqGMnV(4782)));
-			int num = 80;
-			if (text2.Contains(qZdWvqGMnV(576)))
+			error = "";
+			string hostAndPath = url.Substring(qZdWvqGMnV(5714).Length);
+			string host = hostAndPath.Substring(0, hostAndPath.IndexOf(qZdWvqGMnV(4782)));
+			string path = hostAndPath.Substring(hostAndPath.IndexOf(qZdWvqGMnV(4782)));
+			int port = 80;
+			if (host.Contains(qZdWvqGMnV(576)))
 			{
-				num = int.Parse(text2.Split(new char[]
+				port = int.Parse(host.Split(new char[]
 				{
 					':'
 				})[1]);
-				text2 = text2.Split(new char[]
+				host = host.Split(new char[]
 				{
 					':'
 				})[0];
@@ -118,37 +116,37 @@ namespace TelneRa.Bizlogic
 			Socket peer = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 			try
 			{
-				peer.Connect(text2, num);
+				peer.Connect(host, port);
 				// The declared length counts the UTF-8 bytes of the body, as it is sent.
 				int length = Encoding.UTF8.GetByteCount(content);
-				string[] array = new string[]
+				string[] parts = new string[]
 				{
 					qZdWvqGMnV(6356),
-					text3,
+					path,
 					qZdWvqGMnV(6370),
 					SOAPAction,
 					qZdWvqGMnV(6906),
-					text2,
+					host,
 					qZdWvqGMnV(576),
-					num.ToString(),
+					port.ToString(),
 					qZdWvqGMnV(6928),
 					length.ToString(),
 					qZdWvqGMnV(6968)
 				};
-				string str3 = string.Concat(array);
-				byte[] bytes = Encoding.UTF8.GetBytes(str3);
+				string request = string.Concat(parts);
+				byte[] bytes = Encoding.UTF8.GetBytes(request);
 				peer.Send(bytes);
 				headerString = "";
 				// Waits for the server's interim header before the body is sent, then reads the final
 				// header into headerString.
 				do
 				{
-					byte[] array2 = new byte[1];
-					if (peer.Receive(array2, 0, 1, SocketFlags.None) == 0)
+					byte[] buffer = new byte[1];
+					if (peer.Receive(buffer, 0, 1, SocketFlags.None) == 0)
 					{
 						break;
 					}
-					headerString += Encoding.ASCII.GetString(array2);
+					headerString += Encoding.ASCII.GetString(buffer);
 				}
 				while (!headerString.Contains(qZdWvqGMnV(4248)));
 				bytes = Encoding.UTF8.GetBytes(content);
@@ -156,12 +154,12 @@ namespace TelneRa.Bizlogic
 				headerString = "";
 				do
 				{
-					byte[] array3 = new byte[1];
-					if (peer.Receive(array3, 0, 1, SocketFlags.None) == 0)
+					byte[] buffer = new byte[1];
+					if (peer.Receive(buffer, 0, 1, SocketFlags.None) == 0)
 					{
 						break;
 					}
-					headerString += Encoding.ASCII.GetString(array3);
+					headerString += Encoding.ASCII.GetString(buffer);
 				}
 				while (!headerString.Contains(qZdWvqGMnV(4248)));
 				return peer;
@@ -176,30 +174,30 @@ namespace TelneRa.Bizlogic
 
 		public static string getBody(string headerString, Socket socketClient)
 		{
-			string empty = string.Empty;
-			int num = getBodyLenFromHead(headerString);
-			if (num >= 0)
+			string body = string.Empty;
+			int length = getBodyLenFromHead(headerString);
+			if (length >= 0)
 			{
 				// When the length is known, reads until that many bytes have arrived or the stream
 				// ends; the decoder keeps a multi-byte character split across two reads.
 				Stream innerStream = new InnerStream(socketClient);
 				Decoder decoder = Encoding.UTF8.GetDecoder();
-				int num2 = 0;
-				int num3 = 0;
-				byte[] array = new byte[UpConfig.Instance.PackageSize * 1024];
-				char[] chars = new char[array.Length];
+				int received = 0;
+				int total = 0;
+				byte[] buffer = new byte[UpConfig.Instance.PackageSize * 1024];
+				char[] chars = new char[buffer.Length];
 				try
 				{
 					while (true)
 					{
-						num2 = innerStream.Read(array, 0, array.Length);
-						if (num2 == 0)
+						received = innerStream.Read(buffer, 0, buffer.Length);
+						if (received == 0)
 						{
 							break;
 						}
-						empty += new string(chars, 0, decoder.GetChars(array, 0, num2, chars, 0));
-						num3 += num2;
-						if (num == num3)
+						body += new string(chars, 0, decoder.GetChars(buffer, 0, received, chars, 0));
+						total += received;
+						if (length == total)
 						{
 							break;
 						}
@@ -207,8 +205,7 @@ namespace TelneRa.Bizlogic
 				}
 				catch (Exception ex)
 				{
-					Exception ex2 = ex;
-					throw ex2;
+					throw ex;
 				}
 				finally
 				{
@@ -222,33 +219,31 @@ namespace TelneRa.Bizlogic
 				// treats the whole body as gzip data.
 				while (true)
 				{
-					byte[] array2 = new byte[100];
-					int num4 = socketClient.Receive(array2, 0, 100, SocketFlags.None);
-					if (num4 == 0)
+					byte[] buffer = new byte[100];
+					int received = socketClient.Receive(buffer, 0, 100, SocketFlags.None);
+					if (received == 0)
 					{
 						break;
 					}
-					memoryStream.Write(array2, 0, num4);
+					memoryStream.Write(buffer, 0, received);
 				}
 				memoryStream.Position = 0L;
 				using (StreamReader streamReader = new StreamReader(new GZipStream(memoryStream, CompressionMode.Decompress), Encoding.GetEncoding(qZdWvqGMnV(7072))))
 				{
-					empty = streamReader.ReadToEnd();
+					body = streamReader.ReadToEnd();
 				}
 			}
-			return empty;
+			return body;
 		}
 
 		public static string CreateSoapWrap(string soapHead, string data)
 		{
-			string text = qZdWvqGMnV(7086);
+			string envelope = qZdWvqGMnV(7086);
 			if (!string.IsNullOrEmpty(soapHead))
 			{
-				string text2 = text;
-				text = text2 + qZdWvqGMnV(7510) + soapHead + qZdWvqGMnV(7540);
+				envelope += qZdWvqGMnV(7510) + soapHead + qZdWvqGMnV(7540);
 			}
-			string text3 = text;
-			return text3 + qZdWvqGMnV(7572) + data + qZdWvqGMnV(7598);
+			return envelope + qZdWvqGMnV(7572) + data + qZdWvqGMnV(7598);
 		}
 
 		public static string getSoapBody(string body)

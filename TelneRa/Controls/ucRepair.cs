@@ -315,7 +315,7 @@ namespace TelneRa.Controls
             this.btnManual.Size = new System.Drawing.Size(82, 32);
             this.btnManual.TabIndex = 156;
             this.btnManual.Text = "手动处理";
-            ((DSkin.Controls.DSkinLabel)this.btnManual).TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
+            this.btnManual.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
             this.btnManual.TextPadding = 0;
             this.btnManual.Visible = false;
             this.btnManual.Click += new System.EventHandler(this.btnManual_Click);
