@@ -34,7 +34,7 @@ namespace SoftUpdateService
             updateCheckTimer.Enabled = true;
             updateCheckTimer.Start();
             // 检查在后台进行，不耽误服务启动和管道服务
-            Task.Run(() => OnUpdateCheck(this, null));
+            _ = Task.Run(() => OnUpdateCheck(this, null));
 
             _pipeServerService = new PipeServerService();
             await _pipeServerService.StartServerAsync();

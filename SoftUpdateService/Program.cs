@@ -19,10 +19,10 @@ namespace SoftUpdateService
             ServiceBase.Run(ServicesToRun);
         }
 
-        private static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs ex)
+        private static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            var ex1 = ex.ExceptionObject as Exception;
-            Logger.Log.Error("Unhandled Exception", ex1);
+            var ex = e.ExceptionObject as Exception;
+            Logger.Log.Error("Unhandled Exception", ex);
         }
     }
 }
